@@ -5,6 +5,10 @@ using UnityEngine;
 using ChartboostSDK;
 using UnityEngine.Advertisements;
 
+// NONE comes first: the default value reads as "nothing cached".
+public enum AdType { NONE, LAUNCH, GAMEOVER, MENU }
+public enum AdPlatform { NONE, CB, PH, HZ, UA }
+
 public class Ads : MonoBehaviour
 {
 	private static Ads instance;

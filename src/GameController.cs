@@ -10,6 +10,13 @@ public enum duckType {
 	SMALL, MED, LARGE, COIN, BOMB
 }
 
+/// <summary>
+/// How a target moves once it has hopped in; Duck.C_Move walks FAST targets across the lane.
+/// </summary>
+public enum duckMoveType {
+	FAST
+}
+
 public enum GunType {
 	Revolver, MachineGun, GrenadeLauncher
 }
@@ -400,9 +407,9 @@ public class GameController : MonoBehaviour {
 		yield return new WaitForSeconds(Random.Range(0f, 0.59999996f));
 		
 		if(type == duckType.COIN)
-			Createduck(type).Initialise(duckMoveType.Straight, type, duckSpeed + 500f, lane, goLeft);
+			Createduck(type).Initialise(duckMoveType.FAST, type, duckSpeed + 500f, lane, goLeft);
 		else
-			Createduck(type).Initialise(duckMoveType.Straight, type, duckSpeed, lane, goLeft);
+			Createduck(type).Initialise(duckMoveType.FAST, type, duckSpeed, lane, goLeft);
 			
 		yield break;
 	}
@@ -512,7 +519,6 @@ public class GameController : MonoBehaviour {
 			StopCoroutine("C_PlayGame");
 			gameOver = true;
 			
-			resultScreen.Initialise(this.score);
 			iapStuff.Enable();
 			
 			StopCoroutine("C_IncreaseSpeed");

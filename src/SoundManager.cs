@@ -42,7 +42,7 @@ public class SoundManager : MonoBehaviour {
     /// <summary>
     /// soundName must equal a clip's asset name in soundClips.
     /// </summary>
-    public void PlaySound(string soundName, float vol)
+    public void PlaySound(string soundName, float vol = 1f)
     {
         audio.PlayOneShot((AudioClip)sounds[soundName], vol);
     }

@@ -2,6 +2,8 @@ using UnityEngine;
 using System;
 
 namespace Soomla.Store.Example {
+	public enum StoreItem { TOKENS10, TOKENS50, TOKENUNLIMITED }
+
 	/// <summary>
 	/// Singleton store front over Soomla: grants, sells and spends the single token currency and
 	/// mirrors balance and unlimited state into SocialGlobalVar.
