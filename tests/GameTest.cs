@@ -18,6 +18,7 @@ public abstract class GameTest : IDisposable {
 	readonly StringWriter output = new StringWriter();
 	readonly TextWriter console = Console.Out;
 	protected Host host;
+	protected int seed = 7;
 
 	protected GameTest() {
 		UsePrefs("playerprefs.txt");
@@ -49,21 +50,32 @@ public abstract class GameTest : IDisposable {
 
 	/// <summary>Starts the host on a scene, with a fixed seed so the waves repeat.</summary>
 	protected string Start(string scene = "splash", params string[] commands) {
-		UnityEngine.Random.InitState(7);
-		return Run(() => host = new Host(scene), commands);
+		UnityEngine.Random.InitState(seed);
+		return Do(() => host = new Host(scene), commands);
 	}
 
 	/// <summary>Runs typed commands and returns what they printed.</summary>
-	protected string Run(params string[] commands) { return Run(null, commands); }
+	protected string Run(params string[] commands) { return Do(null, commands); }
 
-	string Run(Action first, string[] commands) {
+	/// <summary>Runs an action, then typed commands; returns what they printed.</summary>
+	protected string Do(Action first, params string[] commands) {
 		int from = output.GetStringBuilder().Length;
 		if (first != null) first();
 		foreach (string c in commands) host.Run(c);
 		return output.ToString().Substring(from);
 	}
 
-	/// <summary>A round started from the menu after the splash, the title of each new frame printed by show.</summary>
+	/// <summary>The screen a second after the round ends on a bomb, once these targets are caught.</summary>
+	protected string EndRound(params duckType[] catches) {
+		return Do(() => {
+			foreach (duckType c in catches) GameController.Instance.OnCatchduck(Vector3.zero, c);
+			GameController.Instance.OnCatchduck(Vector3.zero, duckType.BOMB);
+		}, "wait 1", "show");
+	}
+
+	protected string Prefs { get { return Environment.GetEnvironmentVariable("PLAYERPREFS_FILE"); } }
+
+	/// <summary>A round started from the menu after the splash, as show prints it two seconds in.</summary>
 	protected string StartRound() { return Start("splash", "wait 4", "press start", "wait 2", "show"); }
 
 	/// <summary>Taps the first non-bomb target that show printed; returns its line.</summary>
@@ -79,9 +91,11 @@ public abstract class GameTest : IDisposable {
 
 	protected static T Live<T>() where T : class { return Engine.Live<T>().FirstOrDefault(); }
 
-	protected static object Field(object target, string name) {
-		return target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).GetValue(target);
-	}
+	const BindingFlags Any = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+
+	protected static object Field(object target, string name) { return target.GetType().GetField(name, Any).GetValue(target); }
+	protected static void SetField(object target, string name, object value) { target.GetType().GetField(name, Any).SetValue(target, value); }
+	protected static object Static(Type type, string name) { return type.GetField(name, Any).GetValue(null); }
 
 	public void Dispose() {
 		Console.SetOut(console);
