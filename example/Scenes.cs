@@ -65,11 +65,9 @@ public static class Scenes {
 			"headPos", Obj("headPos", duck.transform, 35, 35).transform, "tailPos", Obj("tailPos", duck.transform, -50, 0).transform,
 			"pupil", pupil.transform, "eyeWhite", eyeWhite.transform, "beak", beak.transform, "bloodSquirtPrefab", Sprite("bloodSquirt", p, 0, 0));
 
-		GameObject points = Obj("points", p, 0, 0);
-		Add<PointsLabel>(points, "scoreLabel", Text("points", points.transform, "", 0, 0), "multiplierLow", Text("multiplierLow", points.transform, "", 40, 0),
-			"multiplierMed", Text("multiplierMed", points.transform, "", 40, 0), "multiplierHigh", Text("multiplierHigh", points.transform, "", 40, 0));
-		GameObject penalty = Obj("penalty", p, 0, 0);
-		Add<PenaliseLabel>(penalty, "label", Text("penaltyText", penalty.transform, "", 0, 0));
+		GameObject points = Label("points", "points", p);
+		GameObject penalty = Label("penalty", "penaltyText", p);
+		penalty.AddComponent<PenaliseLabel>();
 
 		// The round's screen.
 		tk2dTextMesh scoreText = Text("score", null, "", 0, 440);
@@ -153,6 +151,13 @@ public static class Scenes {
 			"flashPrefab", Sprite("flash", p, 0, 0), "flashMGPrefab", Sprite("flashMG", p, 0, 0), "grenadePrefab", Sprite("grenade", p, 0, 0),
 			"explodePrefab", Sprite("explode", p, 0, 0), "explodeBigPrefab", Sprite("explodeBig", p, 0, 0), "weaponButtons", weapons,
 			"iapStuff", tokenStuff, "startGameBtn", startGame, "freeGameBtn", freeGame);
+	}
+
+	static GameObject Label(string name, string textName, Transform parent) {
+		GameObject g = Obj(name, parent, 0, 0);
+		Add<PointsLabel>(g, "scoreLabel", Text(textName, g.transform, "", 0, 0), "multiplierLow", Text("multiplierLow", g.transform, "", 40, 0),
+			"multiplierMed", Text("multiplierMed", g.transform, "", 40, 0), "multiplierHigh", Text("multiplierHigh", g.transform, "", 40, 0));
+		return g;
 	}
 
 	static GameObject Obj(string name, Transform parent, float x, float y) {
