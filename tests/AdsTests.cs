@@ -128,6 +128,13 @@ public class AdsTests : GameTest {
 		Assert.DoesNotContain("text points:", later);
 		Assert.Empty(Engine.Live<Gore>());
 
+		AudioSource music = SoundManager.Instance.GetComponent<AudioSource>();
+		SoundManager.Instance.FadeOut();
+		Run("wait 0.25");
+		Assert.InRange(music.volume, 0.6f, 0.8f);
+		Run("wait 1");
+		Assert.Equal(1f, music.volume);
+
 		EndRound();
 		Assert.Equal(0.9f, Live<ResultScreen>().transform.localScale.x, 3);
 		ReleaseEffect effect = Engine.Live<ReleaseEffect>().First(e => e.name == "menu");
