@@ -67,10 +67,16 @@ public abstract class GameTest : IDisposable {
 
 	/// <summary>The screen a second after the round ends on a bomb, once these targets are caught.</summary>
 	protected string EndRound(params duckType[] catches) {
-		return Do(() => {
+		return Do(() => InFrame(() => {
 			foreach (duckType c in catches) GameController.Instance.OnCatchduck(Vector3.zero, c);
 			GameController.Instance.OnCatchduck(Vector3.zero, duckType.BOMB);
-		}, "wait 1", "show");
+		}), "wait 1", "show");
+	}
+
+	/// <summary>Runs game code inside a frame, where task continuations come back to the frames.</summary>
+	protected static void InFrame(Action action) {
+		Engine.Later(action);
+		Engine.Step(Host.FrameTime);
 	}
 
 	protected string Prefs { get { return Environment.GetEnvironmentVariable("PLAYERPREFS_FILE"); } }

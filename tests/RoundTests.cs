@@ -129,10 +129,10 @@ public class RoundTests : GameTest {
 	public void ABombEndsTheRoundAtOnceAndGameOverHappensOnceWithTheTimer() {
 		StartRound();
 		Duck[] targets = Engine.Live<Duck>().ToArray();
-		string end = Do(() => {
+		string end = Do(() => InFrame(() => {
 			GameController.Instance.OnCatchduck(Vector3.zero, duckType.BOMB);
 			Live<TimerBar>().InstantGameOver();
-		}, "wait 1", "show");
+		}), "wait 1", "show");
 		Assert.Single(Regex.Matches(end, "GAMEOVER"));
 		Assert.Contains("[sound] ExplosionBig", end);
 		Assert.All(targets, t => Assert.True(t == null));

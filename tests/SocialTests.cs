@@ -131,12 +131,12 @@ public class SocialTests : GameTest {
 		File.WriteAllText(file, data.ToJsonString());
 		ResultBoard board = Live<ResultBoard>();
 
-		string outside = Do(() => board.ShowScore(50), "wait 1", "show");
+		string outside = Do(() => InFrame(() => board.ShowScore(50)), "wait 1", "show");
 		Assert.Contains("text yourRank: 9", outside);
 		Assert.Contains("text row5.name: P400", outside);
 		Assert.DoesNotContain("0.92", outside);
 
-		string tied = Do(() => board.ShowScore(650), "wait 1", "show");
+		string tied = Do(() => InFrame(() => board.ShowScore(650)), "wait 1", "show");
 		Assert.Contains("text row2.name: P650", tied);
 		Assert.Matches(@"text row3\.name: Guest\d+ RGBA\(1, 0\.92", tied);
 		Assert.Contains("text yourRank: 3", tied);
