@@ -99,8 +99,10 @@ public static class Scenes {
 			"tokensUnlimited", Button("unlimited", storeScreen.transform, 200, 50, true), "restoreBtn", Button("restore", storeScreen.transform, -100, -100, true),
 			"closeStoreBtn", Button("close", storeScreen.transform, 100, -100, false), "storeScreen", storeScreen);
 		storeScreen.SetActive(false);
-		Add<TokenLeftLabel>(Obj("tokensLeftLabel", tokens.transform, 0, 0), "label", Text("tokensLeft", tokens.transform, "", 0, 0));
-		Add<TokenRefillTime>(Obj("refillTimeLabel", tokens.transform, 0, -40), "label", Text("refillTime", tokens.transform, "", 0, -40));
+		tk2dTextMesh tokensLeft = Text("tokensLeft", tokens.transform, "", 0, 0);
+		Add<TokenLeftLabel>(tokensLeft.gameObject, "label", tokensLeft);
+		tk2dTextMesh refillTime = Text("refillTime", tokens.transform, "", 0, -40);
+		Add<TokenRefillTime>(refillTime.gameObject, "label", refillTime);
 		Obj("tokenRefiller", null, 0, 0).AddComponent<TokenRefiller>();
 
 		// The result screen.

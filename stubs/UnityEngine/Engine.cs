@@ -111,7 +111,6 @@ namespace UnityEngine {
 			foreach (Transform child in g.transform.children.ToArray()) Kill(child.gameObject);
 			if (g.transform.parent != null && !g.transform.parent.IsDead) g.transform.SetParent(null);
 			objects.Remove(g);
-			Deactivated();
 		}
 
 		internal static void Added(Component c) {
