@@ -75,7 +75,7 @@ public static class Scenes {
 		timerBar = Sprite("timerBar", timer.transform, 0, 0).transform;
 		Add<TimerBar>(timer, "bar", timerBar);
 		GameObject timerBack = Sprite("timerBack", null, 0, 480);
-		tk2dUIItem pauseButton = Button("pause", null, 590, 470, true);
+		tk2dUIItem pauseButton = Button("pause", timerBack.transform, 590, -10, true);
 		WeaponButton[] weapons = {
 			Weapon("revolver", GunType.Revolver, -520), Weapon("machinegun", GunType.MachineGun, -380), Weapon("launcher", GunType.GrenadeLauncher, -240)
 		};

@@ -478,9 +478,8 @@ public class GameController : MonoBehaviour {
 			
 			// Example: a small target at streak 3 adds 10 * 3 = 30.
 			this.score += score * scoreMultiplier;
+			scoreText.text = this.score.ToString();
 		}
-		
-		scoreText.text = this.score.ToString();
 	}
 	
 	public void OnduckCrash(Vector3 pos, duckType type, bool goingLeft){

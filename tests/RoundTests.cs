@@ -10,7 +10,7 @@ public class RoundTests : GameTest {
 	public void ARoundStartsFromTheMenuAndATapOnATargetRaisesTheScore() {
 		string menu = Start("splash", "wait 4", "show");
 		Assert.Contains("text tokensLeft: 5 / 5", menu);
-		Assert.Contains("buttons: pause free start store", menu);
+		Assert.Contains("buttons: free start store", menu);
 
 		string round = Run("press start", "wait 2", "show");
 		Assert.Contains("text score: 0", round);
@@ -139,6 +139,8 @@ public class RoundTests : GameTest {
 		Assert.DoesNotContain("weapon ", end);
 		Assert.False(((GameObject)Field(GameController.Instance, "timerBack")).activeSelf);
 		Assert.Contains("text yourScore: 0", end);
+		Assert.DoesNotContain("text score:", end);
+		Assert.DoesNotMatch("buttons: .*pause", end);
 		Assert.Contains("text tokensLeft: 4 / 5", end);
 	}
 

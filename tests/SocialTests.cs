@@ -95,12 +95,12 @@ public class SocialTests : GameTest {
 
 		EndRound();
 		string menu = Run("press refuse", "press menu", "wait 1", "show");
-		Assert.Contains("buttons: pause free start store", menu);
+		Assert.Contains("buttons: free start store", menu);
 	}
 
 	[Fact]
 	public void ThePauseScreenFreezesTheRoundAndResumesRetriesOrLeaves() {
-		StartRound();
+		Assert.Contains("buttons: pause", StartRound());
 		string paused = Run("press pause", "show");
 		Assert.Contains("text pauseTitle: Paused", paused);
 		Assert.Equal(0f, Time.timeScale);
@@ -115,7 +115,7 @@ public class SocialTests : GameTest {
 		Assert.DoesNotContain("pauseTitle", retried);
 		Assert.Equal(1f, Time.timeScale);
 
-		Assert.Contains("buttons: pause free start store", Run("press pause", "press menu", "wait 1", "show"));
+		Assert.Contains("buttons: free start store", Run("press pause", "press menu", "wait 1", "show"));
 	}
 
 	[Fact]

@@ -21,7 +21,7 @@ public class TokenTests : GameTest {
 		string refused = Start("splash", "wait 4", "press start", "show");
 		Assert.Contains("[popup] Sorry...: You have no tokens left.", refused);
 		Assert.DoesNotContain("text score", refused);
-		Assert.Contains("buttons: pause free start store", refused);
+		Assert.Contains("buttons: free start store", refused);
 	}
 
 	[Fact]
@@ -43,7 +43,7 @@ public class TokenTests : GameTest {
 	[Fact]
 	public void TheStoreOpensEveryPurchaseIsCancelledUnpaidAndRestoreAndCloseWork() {
 		string store = Start("splash", "wait 4", "press store", "show");
-		Assert.Contains("buttons: pause free start store 10 50 unlimited restore close", store);
+		Assert.Contains("buttons: free start store 10 50 unlimited restore close", store);
 		foreach (string item in new[] { "10", "50", "unlimited" })
 			Assert.Contains("[popup] Game Store: You have cancelled your purchase!", Run("press " + item));
 		Assert.Equal(5, SocialGlobalVar.tokens);
