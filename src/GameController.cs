@@ -338,6 +338,7 @@ public class GameController : MonoBehaviour {
 		SwitchToWeapon(GunType.Revolver);
 		
 		duckSpeed = initialSpeed;
+		speedIncreasePerLevel = 350f;
 		
 		levelledUp = false;
 		StartCoroutine("C_IncreaseSpeed");

@@ -34,8 +34,14 @@ public class RoundTests : GameTest {
 		foreach (string lane in new[] { "250", "50", "-150" }) Assert.Matches("target at -?\\d+ " + lane + " ", shown);
 		Assert.All(Regex.Matches(shown, @"target at \S+ 50 scale (\S+)"), m => Assert.StartsWith("-", m.Groups[1].Value));
 		Assert.Contains("[sound] wrong", Run("wait 6"));
-		string later = string.Concat(Enumerable.Range(0, 3).Select(i => Do(() => Live<TimerBar>().AddTime(30f), "wait 3")));
+		Func<int, string> play = seconds => string.Concat(Enumerable.Range(0, seconds / 3).Select(i => Do(() => Live<TimerBar>().AddTime(30f), "wait 3")));
+		string later = play(33);
 		Assert.Contains("SPEED : 600", later);
+		Assert.Contains("SPEED : 900", later);
+
+		EndRound();
+		Run("press refuse", "press retry");
+		Assert.Contains("SPEED : 600", play(15));
 	}
 
 	[Fact]
