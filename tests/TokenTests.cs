@@ -72,12 +72,17 @@ public class TokenTests : GameTest {
 	}
 
 	[Fact]
-	public void APurchaseBeforeTheStoreIsInitialisedIsIgnored() {
+	public void APurchaseBeforeTheStoreIsInitialisedIsIgnoredAndAStoreCreatedAgainSellsAtOnce() {
 		GameStore store = new GameObject("store").AddComponent<GameStore>();
 		string said = Do(() => store.StartBuy(StoreItem.TOKENS10));
 		Assert.Contains("Store not ready", said);
 		Assert.DoesNotContain("START BUY", said);
 		Assert.False(store.IsProcessingBuy());
+
+		Start("boot", "wait 1");
+		Do(() => Application.LoadLevel("boot"), "wait 1", "press store");
+		Assert.Contains("[popup] Game Store: You have cancelled your purchase!", Run("press 10"));
+		Assert.False(GameStore.Instance.IsProcessingBuy());
 	}
 
 	[Fact]

@@ -19,8 +19,10 @@ namespace Soomla.Store.Example {
 			get{return instance;}
 		}
 
-		bool _buying = false;
-		bool _storeInit = false;
+		// Static, so a GameStore created again, which does not start the store, still sees it ready
+		// and its purchases finish.
+		static bool _buying = false;
+		static bool _storeInit = false;
 		private int numBought = 0;
 		int numUpdated = 0;
 
