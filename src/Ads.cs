@@ -167,10 +167,10 @@ public class Ads : MonoBehaviour
 
 	public void ShowRewardedVideo()
 	{
-		showingManualAd = true;
-
-		if (!isShowingInterstitial)
+		if (!isShowingInterstitial){
+			showingManualAd = true;
 			StartCoroutine(C_ShowRewardedVideo());
+		}
 	}
 
 	private IEnumerator C_ShowRewardedVideo()

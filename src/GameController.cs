@@ -406,6 +406,8 @@ public class GameController : MonoBehaviour {
 	private IEnumerator C_Straight(Transform lane, duckType type, bool goLeft){
 		// Random delay up to about 0.6 seconds staggers the lanes within one wave.
 		yield return new WaitForSeconds(Random.Range(0f, 0.59999996f));
+		// A round that ended during the delay spawns nothing.
+		if(gameOver) yield break;
 		
 		if(type == duckType.COIN)
 			Createduck(type).Initialise(duckMoveType.FAST, type, duckSpeed + 500f, lane, goLeft);

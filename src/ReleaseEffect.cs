@@ -37,7 +37,8 @@ public class ReleaseEffect : MonoBehaviour {
 	void OnEnable(){
 		Color col = GetComponent<tk2dSprite>().color;
 	transform.localScale = new Vector3(1,1,1);	
-		
+		// A bounce cut short by disabling never clears the flag itself.
+		inEffect = false;
 	
 		// Remembers whatever sprite shows on enable so release can restore it.
 		upSpriteName = GetComponent<tk2dSprite>().CurrentSprite.name;
@@ -80,6 +81,7 @@ public class ReleaseEffect : MonoBehaviour {
 	}
 
 	IEnumerator EffectUp(){
+		inEffect = true;
 		Color col = GetComponent<tk2dSprite>().color;	
 		GetComponent<tk2dSprite>().color = new Color(col.r, col.g, col.b, 1);
 	transform.localScale = new Vector3(holdScale, holdScale, holdScale);	

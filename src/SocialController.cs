@@ -46,11 +46,13 @@ public class SocialController : MonoBehaviour {
 			
 			bool waitForAdClose = true;
             Ads.Instance.logs.Add("Wait for ad to close...");
-			// Adds a new handler each game over and never removes it.
-			Ads.Instance.onCloseAd += delegate() {
+			// The handler is removed once the ad has closed, so game overs do not pile them up.
+			Ads.CloseAd onClose = delegate() {
 							waitForAdClose = false;
 						};
+			Ads.Instance.onCloseAd += onClose;
 			while (waitForAdClose){ yield return null; }
+			Ads.Instance.onCloseAd -= onClose;
 		
 		}
         	

@@ -82,12 +82,9 @@ public class SocialTests : GameTest {
 	}
 
 	[Fact]
-	public void RetryMenuAndKeyRWorkOnTheResultScreen() {
+	public void RetryAndMenuWorkOnTheResultScreen() {
 		StartRound();
 		EndRound();
-		Run("press refuse");
-		Assert.Matches(@"DISPLAY SCORE : \d+", Run("key R"));
-
 		string retried = Run("press retry", "wait 0.5", "show");
 		Assert.Equal(3, SocialGlobalVar.tokens);
 		Assert.Contains("text score: 0", retried);

@@ -98,16 +98,19 @@ namespace Soomla.Store.Example {
 				
 				if (currOnlineScore < playerScore){
 				
-					bool waitingToSendScore = false;
+					bool waitingToSendScore = true;
 					
 					user["Score"] = playerScore;
 	  				user.SaveAsync().ContinueWith(t => {
-		  				if (!t.IsCanceled && !t.IsFaulted){
-							waitingToSendScore = false;
+		  				if (t.IsCanceled || t.IsFaulted){
+							// A failed save, like a failed top-five query, switches the session to
+							// offline mode.
+							SocialGlobalVar.isOffline = true;
 						}
+						waitingToSendScore = false;
 	  				});
 					
-					// waitingToSendScore starts false, so this loop does not wait for the save.
+					// Waits for the save, so the leaderboard read below includes this score.
 					while (waitingToSendScore){yield return null;}
 	
 					scoreBoard.SetPlayerPrevHighScore(currOnlineScore, true);
@@ -385,10 +388,12 @@ namespace Soomla.Store.Example {
 				noLeaderBoard.SetActive(true);
 	  		}
 			
-			//For Testing Purposes
+			//For Testing Purposes, in the editor only
+			#if UNITY_EDITOR
 			if (Input.GetKeyDown(KeyCode.R)){
 				ShowScore(Random.Range(0, 400));
 		  	}
+			#endif
 		}
 	}
 }
