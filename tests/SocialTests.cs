@@ -85,6 +85,8 @@ public class SocialTests : GameTest {
 	public void RetryAndMenuWorkOnTheResultScreen() {
 		StartRound();
 		EndRound();
+		Run("press refuse");
+
 		string retried = Run("press retry", "wait 0.5", "show");
 		Assert.Equal(3, SocialGlobalVar.tokens);
 		Assert.Contains("text score: 0", retried);
