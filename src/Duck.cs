@@ -216,7 +216,7 @@ public class Duck : MonoBehaviour {
 	private IEnumerator Rolloff(float xSpeed)
 	{
 		// Reaching the edge reports a crash for this duck, then removes it.
-		GameController.Instance.OnduckCrash(transform.position,duckType,goLeft);
+		GameController.Instance.OnDuckCrash(transform.position,duckType,goLeft);
 		Destroy(gameObject);
 		yield break;
 	}
@@ -250,7 +250,7 @@ public class Duck : MonoBehaviour {
 		earned = true;
 		// Stops the walk so it cannot also report a crash for a caught duck.
 		StopCoroutine("C_Move");
-		GameController.Instance.OnCatchduck(transform.position,duckType);
+		GameController.Instance.OnCatchDuck(transform.position,duckType);
 		Destroy(gameObject);
 	}
 

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 
 /// <summary>
-/// Ordinal order matters only for readability; OnCatchduck and Createduck switch on each value, so
+/// Ordinal order matters only for readability; OnCatchDuck and CreateDuck switch on each value, so
 /// a new type needs a case in both.
 /// </summary>
 public enum duckType {
@@ -53,7 +53,7 @@ public class GameController : MonoBehaviour {
 	private float duckSpeed;
 	private bool levelledUp = false;
 	private const float timeToLevelUp = 15f;
-	private const float timeBetweenBeer = 0.9f;
+	private const float timeBetweenWaves = 0.9f;
 	private const float addTimeBetweenLevels = 2.4f;
 	
 	[SerializeField] private TimerBar timer;
@@ -198,10 +198,10 @@ public class GameController : MonoBehaviour {
 							Vector2 mousePos, contactPos;
 							Duck duck = this.GetClosestDuck(out mousePos, out contactPos);
 						
-							GameObject granade = (GameObject) Instantiate(grenadePrefab, mousePos, Quaternion.identity);
+							GameObject grenade = (GameObject) Instantiate(grenadePrefab, mousePos, Quaternion.identity);
 							// The grenade resolves hits itself on landing, so a grenade miss
 							// leaves the multiplier untouched.
-							StartCoroutine(C_GrenadePath(granade.transform, mousePos));
+							StartCoroutine(C_GrenadePath(grenade.transform, mousePos));
 						}
 					break;
 				}	
@@ -343,8 +343,8 @@ public class GameController : MonoBehaviour {
 		levelledUp = false;
 		StartCoroutine("C_IncreaseSpeed");
 		
-		GameObject[] leftOverducks = GameObject.FindGameObjectsWithTag("duck");
-		foreach(GameObject duck in leftOverducks){
+		GameObject[] leftOverDucks = GameObject.FindGameObjectsWithTag("duck");
+		foreach(GameObject duck in leftOverDucks){
 			Destroy(duck.gameObject);
 		}
 		
@@ -376,7 +376,7 @@ public class GameController : MonoBehaviour {
 				laneIdx++;
 			}
 			
-			yield return new WaitForSeconds(timeBetweenBeer);
+			yield return new WaitForSeconds(timeBetweenWaves);
 			if(levelledUp){
 				yield return new WaitForSeconds(addTimeBetweenLevels);
 				levelledUp = false;
@@ -410,40 +410,40 @@ public class GameController : MonoBehaviour {
 		if(gameOver) yield break;
 		
 		if(type == duckType.COIN)
-			Createduck(type).Initialise(duckMoveType.FAST, type, duckSpeed + 500f, lane, goLeft);
+			CreateDuck(type).Initialise(duckMoveType.FAST, type, duckSpeed + 500f, lane, goLeft);
 		else
-			Createduck(type).Initialise(duckMoveType.FAST, type, duckSpeed, lane, goLeft);
+			CreateDuck(type).Initialise(duckMoveType.FAST, type, duckSpeed, lane, goLeft);
 			
 		yield break;
 	}
 	
-	private Duck Createduck(duckType type){
-		GameObject beerObj = (GameObject) Instantiate(duckPrefab, new Vector3(-640, 0, 0), Quaternion.identity);
+	private Duck CreateDuck(duckType type){
+		GameObject duckObj = (GameObject) Instantiate(duckPrefab, new Vector3(-640, 0, 0), Quaternion.identity);
 		
 		switch(type){
 		case duckType.SMALL:
-			beerObj.transform.localScale = new Vector3(0.5f, 0.5f, 1f);
+			duckObj.transform.localScale = new Vector3(0.5f, 0.5f, 1f);
 			break;
 		case duckType.MED:
-			beerObj.transform.localScale = new Vector3(0.7f, 0.7f, 1f);
+			duckObj.transform.localScale = new Vector3(0.7f, 0.7f, 1f);
 			break;
 		case duckType.LARGE:
-			beerObj.transform.localScale = new Vector3(1f, 1f, 1f);
+			duckObj.transform.localScale = new Vector3(1f, 1f, 1f);
 			break;
 		case duckType.COIN:
-			beerObj.transform.localScale = new Vector3(0.7f, 0.7f, 1f);
-			beerObj.GetComponent<tk2dSprite>().color = Color.green;
+			duckObj.transform.localScale = new Vector3(0.7f, 0.7f, 1f);
+			duckObj.GetComponent<tk2dSprite>().color = Color.green;
 			break;
 		case duckType.BOMB:
-			beerObj.transform.localScale = new Vector3(0.75f, 0.75f, 1f);
-			beerObj.GetComponent<tk2dSprite>().SetSprite("bomb");
+			duckObj.transform.localScale = new Vector3(0.75f, 0.75f, 1f);
+			duckObj.GetComponent<tk2dSprite>().SetSprite("bomb");
 			break;
 		}
 		
-		return beerObj.GetComponent<Duck>();
+		return duckObj.GetComponent<Duck>();
 	}
 	
-	public void OnCatchduck(Vector3 pos, duckType type){
+	public void OnCatchDuck(Vector3 pos, duckType type){
 		// Local base points, separate from the running total this.score.
 		int score = 0;
 		
@@ -485,7 +485,7 @@ public class GameController : MonoBehaviour {
 		}
 	}
 	
-	public void OnduckCrash(Vector3 pos, duckType type, bool goingLeft){
+	public void OnDuckCrash(Vector3 pos, duckType type, bool goingLeft){
 		// If not bomb or coin
 		if(type != duckType.BOMB && type != duckType.COIN){
 			SoundManager.Instance.PlaySound("wrong");
@@ -504,8 +504,8 @@ public class GameController : MonoBehaviour {
 		if(!gameOver){		
 			Debug.Log("GAMEOVER");
 			
-			GameObject[] leftOverducks = GameObject.FindGameObjectsWithTag("duck");
-			foreach(GameObject duck in leftOverducks){
+			GameObject[] leftOverDucks = GameObject.FindGameObjectsWithTag("duck");
+			foreach(GameObject duck in leftOverDucks){
 				duck.GetComponent<Duck>().SpawnBloodAndGore(duck.transform.position);
 				Destroy(duck.gameObject);
 			}

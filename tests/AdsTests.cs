@@ -51,7 +51,7 @@ public class AdsTests : GameTest {
 		StartRound();
 		Assert.False(Ads.Instance.ShowInterstitial(AdType.GAMEOVER));
 		AdsLastShown(201);
-		string over = Do(() => InFrame(() => GameController.Instance.OnCatchduck(Vector3.zero, duckType.BOMB)), "show");
+		string over = Do(() => InFrame(() => GameController.Instance.OnCatchDuck(Vector3.zero, duckType.BOMB)), "show");
 		Assert.Matches(@"\[ad\] \w+", over);
 		Assert.DoesNotContain("resultTitle", over);
 		Assert.Contains("text resultTitle: Results", Run("wait 2", "show"));

@@ -68,8 +68,8 @@ public abstract class GameTest : IDisposable {
 	/// <summary>The screen a second after the round ends on a bomb, once these targets are caught.</summary>
 	protected string EndRound(params duckType[] catches) {
 		return Do(() => InFrame(() => {
-			foreach (duckType c in catches) GameController.Instance.OnCatchduck(Vector3.zero, c);
-			GameController.Instance.OnCatchduck(Vector3.zero, duckType.BOMB);
+			foreach (duckType c in catches) GameController.Instance.OnCatchDuck(Vector3.zero, c);
+			GameController.Instance.OnCatchDuck(Vector3.zero, duckType.BOMB);
 		}), "wait 1", "show");
 	}
 

@@ -49,10 +49,10 @@ public class RoundTests : GameTest {
 		StartRound();
 		TimerBar timer = Live<TimerBar>();
 		float before = (float)Field(timer, "timeLeft");
-		GameController.Instance.OnduckCrash(Vector3.zero, duckType.COIN, false);
-		GameController.Instance.OnduckCrash(Vector3.zero, duckType.BOMB, true);
+		GameController.Instance.OnDuckCrash(Vector3.zero, duckType.COIN, false);
+		GameController.Instance.OnDuckCrash(Vector3.zero, duckType.BOMB, true);
 		Assert.Equal(before, (float)Field(timer, "timeLeft"));
-		GameController.Instance.OnduckCrash(Vector3.zero, duckType.SMALL, true);
+		GameController.Instance.OnDuckCrash(Vector3.zero, duckType.SMALL, true);
 		Assert.Equal(before - 1f, (float)Field(timer, "timeLeft"), 3);
 		Assert.Contains("text penaltyText: -1", Run("show"));
 	}
@@ -64,14 +64,14 @@ public class RoundTests : GameTest {
 		TimerBar timer = Live<TimerBar>();
 		timer.AddTime(-20f);
 		float before = (float)Field(timer, "timeLeft");
-		foreach (duckType t in new[] { duckType.SMALL, duckType.MED, duckType.LARGE, duckType.COIN }) game.OnCatchduck(Vector3.zero, t);
+		foreach (duckType t in new[] { duckType.SMALL, duckType.MED, duckType.LARGE, duckType.COIN }) game.OnCatchDuck(Vector3.zero, t);
 		Assert.Equal(before + 8f, (float)Field(timer, "timeLeft"), 3);
 		string shown = Run("show");
 		Assert.Equal(10 + 5 * 2 + 3 * 3 + 30 * 4, Number(shown, "score"));
 		Assert.Contains("text multiplierLow: X4", shown);
 
 		Run("tap 600 -350");
-		game.OnCatchduck(Vector3.zero, duckType.SMALL);
+		game.OnCatchDuck(Vector3.zero, duckType.SMALL);
 		Assert.Equal(149 + 10, Number(Run("show"), "score"));
 	}
 
@@ -136,7 +136,7 @@ public class RoundTests : GameTest {
 		StartRound();
 		Duck[] targets = Engine.Live<Duck>().ToArray();
 		string end = Do(() => InFrame(() => {
-			GameController.Instance.OnCatchduck(Vector3.zero, duckType.BOMB);
+			GameController.Instance.OnCatchDuck(Vector3.zero, duckType.BOMB);
 			Live<TimerBar>().InstantGameOver();
 		}), "wait 1", "show");
 		Assert.Single(Regex.Matches(end, "GAMEOVER"));
