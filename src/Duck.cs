@@ -159,7 +159,6 @@ public class Duck : MonoBehaviour {
 	private IEnumerator Smart()
 	{
 		Vector3 eyePos = pupil.transform.localPosition;
-		Vector3 beakPos = beak.transform.localPosition;
 
 		eyeWhite.rotation = Quaternion.Euler(new Vector3(0,0,20));
 		tk2dSprite beakSprite = beak.GetComponent<tk2dSprite>();
@@ -279,7 +278,7 @@ public class Duck : MonoBehaviour {
 		} 
 
 		//Blood squrits
-		GameObject bloodSquirt = (GameObject)Instantiate(bloodSquirtPrefab,transform.position + new Vector3(0,50f,0),Quaternion.identity);
+		Instantiate(bloodSquirtPrefab,transform.position + new Vector3(0,50f,0),Quaternion.identity);
 
 		//Bones
 		for(int i=0; i<5; i++) {

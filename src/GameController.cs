@@ -216,7 +216,7 @@ public class GameController : MonoBehaviour {
 	private IEnumerator C_GrenadePath(Transform grenade, Vector2 destination){
 		float time = 0f;
 		
-		grenade.transform.position = new Vector3(grenadeStartX, grenadeStartY, 0f);
+		grenade.position = new Vector3(grenadeStartX, grenadeStartY, 0f);
 		
 		float dirX = (destination.x - grenadeStartX) / 2f;
 		float dirY = (destination.y - grenadeStartY) / 2f;
@@ -228,17 +228,17 @@ public class GameController : MonoBehaviour {
 			// after it, giving the arc its peak mid-flight.
 			cumulativeY -= (time - 1f) * 4f;
 			
-			grenade.transform.position = new Vector3(grenadeStartX + dirX * time, grenadeStartY + dirY * time + cumulativeY * 10f , 0f);
+			grenade.position = new Vector3(grenadeStartX + dirX * time, grenadeStartY + dirY * time + cumulativeY * 10f , 0f);
 			RotateToVector(grenade, new Vector3(dirX, dirY, 0f));
 			
-			grenade.localScale = new Vector3(3f - time / 1f, 3f - time / 1f, 1f);
+			grenade.localScale = new Vector3(3f - time, 3f - time, 1f);
 			
 			yield return null;
 			// Scaling by 8 makes the 2-unit flight last about a quarter of a second.
 			time += Time.deltaTime * 8f;
 		}
 		
-		Instantiate(explodePrefab, grenade.transform.position, Quaternion.Euler(new Vector3(0f, 0f, Random.Range(0, 360))));
+		Instantiate(explodePrefab, grenade.position, Quaternion.Euler(new Vector3(0f, 0f, Random.Range(0, 360))));
 		lastShootPos = grenade.position;
 		Destroy(grenade.gameObject);
 		
