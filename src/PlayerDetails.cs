@@ -70,9 +70,7 @@ public class PlayerDetails : MonoBehaviour {
 	}
 	
 	public string GetUsername(){
-		string username = PlayerPrefs.GetString("Username", string.Empty);
-		
-		return username;
+		return PlayerPrefs.GetString("Username", string.Empty);
 	}
 	
 	public string GetPassword(){

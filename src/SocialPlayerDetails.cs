@@ -18,9 +18,7 @@ public class SocialPlayerDetails : MonoBehaviour
 	  {
 		if( !SocialGlobalVar.isSocialPlayerDetailsInstantiated ) {
 			SocialGlobalVar.isSocialPlayerDetailsInstantiated = true;
-			SocialPlayerDetails old = new GameObject("GLOBAL_SocialPlayerDetails").AddComponent<SocialPlayerDetails>();
-			
-			return old;
+			return new GameObject("GLOBAL_SocialPlayerDetails").AddComponent<SocialPlayerDetails>();
 		}
 		return instance;
 	  }
@@ -55,8 +53,7 @@ public class SocialPlayerDetails : MonoBehaviour
 	public void SetRegistered() { PlayerPrefs.SetInt("Registered", 1); }
 	
 	public string GetUsername() {
-        string value = PlayerPrefs.GetString("Username", string.Empty);
-        return value;
+        return PlayerPrefs.GetString("Username", string.Empty);
     }
 
     public string GetPassword() {

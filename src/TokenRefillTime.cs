@@ -7,9 +7,9 @@ public class TokenRefillTime : MonoBehaviour {
 	private void FixedUpdate() {
 		// Converts seconds to minutes plus one: 61 shows 2. The full-tank value -100 gives -0.67,
 		// which blanks the label.
-		float temp = (SocialGlobalVar.refillTime / 60) + 1;
-		if(temp > 0) {
-			label.text = ""+(int)temp + "minutes";
+		float minutes = (SocialGlobalVar.refillTime / 60) + 1;
+		if(minutes > 0) {
+			label.text = ""+(int)minutes + "minutes";
 		}else{
 			label.text = "";
 		}
