@@ -12,7 +12,7 @@ public class ScoreRow : MonoBehaviour {
     [SerializeField]   
     tk2dTextMesh score;
     bool 	dirty;
-    string name;
+    string playerName;
     int 	rank;
     int 	scoreAmt;
 
@@ -20,7 +20,7 @@ public class ScoreRow : MonoBehaviour {
 
     public void SetRow(int rank, string name, int score){
         
-        this.name  = name;
+        playerName = name;
         scoreAmt = score;
         this.rank = rank;
         dirty = true;
@@ -31,7 +31,7 @@ public class ScoreRow : MonoBehaviour {
     /// Keeps the previous score amount.
     /// </summary>
     public void SetRow(int rank, string name){
-        this.name = name;
+        playerName = name;
         this.rank = rank;
         dirty = true;
 
@@ -59,7 +59,7 @@ public class ScoreRow : MonoBehaviour {
                 score.color = Color.white;
             }
 		    ID.text = rank.ToString();
-            scoreName.text = name;
+            scoreName.text = playerName;
             score.text = scoreAmt.ToString();
 
             dirty = false;
