@@ -22,7 +22,6 @@ namespace UnityEngine {
 		static bool loading;
 		static float fixedClock;
 		static int fixedSteps;
-		const float fixedStep = 0.02f;
 
 		public static int frameCount;
 		public static string loadedLevel;
@@ -63,10 +62,10 @@ namespace UnityEngine {
 			foreach (Action a in now) Guard(a);
 
 			fixedClock += dt * Time.timeScale;
-			while (fixedClock >= fixedStep) {
-				fixedClock -= fixedStep;
+			while (fixedClock >= Time.fixedDeltaTime) {
+				fixedClock -= Time.fixedDeltaTime;
 				fixedSteps++;
-				Time.deltaTime = fixedStep;
+				Time.deltaTime = Time.fixedDeltaTime;
 				foreach (MonoBehaviour mb in Live<MonoBehaviour>()) if (mb.started) Send(mb, "FixedUpdate");
 				Resume(typeof(WaitForFixedUpdate));
 			}
