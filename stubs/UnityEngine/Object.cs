@@ -29,14 +29,16 @@ namespace UnityEngine {
 		public override int GetHashCode() { return base.GetHashCode(); }
 		public override string ToString() { return name; }
 
+		/// <summary>The object itself, or the one a component sits on.</summary>
+		static GameObject Owner(Object obj) { return obj as GameObject ?? ((Component)obj).gameObject; }
+
 		public static Object Instantiate(Object original) {
-			GameObject source = original as GameObject ?? ((Component)original).gameObject;
+			GameObject source = Owner(original);
 			return Engine.Clone(source, source.transform.position, source.transform.rotation);
 		}
 
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) {
-			GameObject source = original as GameObject ?? ((Component)original).gameObject;
-			return Engine.Clone(source, position, rotation);
+			return Engine.Clone(Owner(original), position, rotation);
 		}
 
 		public static void Destroy(Object obj) {
@@ -45,8 +47,7 @@ namespace UnityEngine {
 		}
 
 		public static void DontDestroyOnLoad(Object obj) {
-			GameObject go = obj as GameObject ?? ((Component)obj).gameObject;
-			go.persistent = true;
+			Owner(obj).persistent = true;
 		}
 	}
 
