@@ -170,7 +170,7 @@ namespace Parse {
 				T o = new T();
 				o.Read(row);
 				return o;
-			}).Where(o => filters.All(f => f(o))).ToList();
+			}).Where(o => filters.All(f => f(o)));
 			if (orderKey != null) found = found.OrderByDescending(o => o.ContainsKey(orderKey) ? o[orderKey] : null, Comparer<object>.Default);
 			if (limit >= 0) found = found.Take(limit);
 			return found.ToList();
