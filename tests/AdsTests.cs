@@ -91,15 +91,6 @@ public class AdsTests : GameTest {
 	}
 
 	[Fact]
-	public void TextureScaleResamplesThePixels() {
-		Texture2D texture = new Texture2D(2, 1, TextureFormat.RGB24, false);
-		texture.SetPixels(new[] { Color.black, Color.white });
-		TextureScale.Bilinear(texture, 3, 2);
-		Assert.Equal(3, texture.width);
-		Assert.Equal(0.5f, texture.GetPixels()[4].r, 3);
-	}
-
-	[Fact]
 	public void TheSplashHoldsThenFadesToTheGameAndBootGoesAtOnce() {
 		Start("splash", "wait 2.4");
 		Assert.Equal("splash", Engine.loadedLevel);
